@@ -98,6 +98,21 @@ namespace USBModeSwitch
 
         private bool contentLoaded;
 
+        // The controls of MainPage.xaml that _InitializeComponent looks up.
+        internal Grid LayoutRoot;
+        internal Grid TitleGrid;
+        internal TextBlock textBlockPageTitle;
+        internal TextBlock textBlockListTitle;
+        internal Grid ContentGrid;
+        internal Button button1;
+        internal Button button2;
+        internal Button button3;
+        internal Button button5;
+        internal TextBlock textBlock1;
+        internal TextBlock textBlock2;
+        internal TextBlock textBlock3;
+        internal TextBlock textBlock5;
+
         public MainPage()
         {
             int iRetStatus = 0;
