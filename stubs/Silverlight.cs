@@ -31,10 +31,10 @@ namespace System.Windows
             Type type = target.GetType();
             foreach (XAttribute attribute in element.Attributes())
             {
-                EventInfo handled = type.GetEvent(attribute.Name.LocalName);
+                EventInfo handlerEvent = type.GetEvent(attribute.Name.LocalName);
                 PropertyInfo property = type.GetProperty(attribute.Name.LocalName);
-                if (handled != null)
-                    handled.AddEventHandler(target, Delegate.CreateDelegate(handled.EventHandlerType, component, attribute.Value));
+                if (handlerEvent != null)
+                    handlerEvent.AddEventHandler(target, Delegate.CreateDelegate(handlerEvent.EventHandlerType, component, attribute.Value));
                 else if (property != null)
                     property.SetValue(target, property.PropertyType == typeof(Uri) ? new Uri(attribute.Value, UriKind.Relative) : (object)attribute.Value);
             }
