@@ -22,10 +22,7 @@ namespace USBModeSwitch
         {
             App app = new App();
             string source = ((PhoneApplicationFrame)app.RootVisual).Source.OriginalString.TrimStart('/');
-            XElement xaml;
-            using (Stream stream = typeof(App).Assembly.GetManifestResourceStream(source))
-                xaml = XElement.Load(stream);
-            string pageClass = (string)xaml.Attribute(XName.Get("Class", "http://schemas.microsoft.com/winfx/2006/xaml"));
+            string pageClass = (string)Application.Xaml(typeof(App).Assembly, source).Attribute(XName.Get("Class", "http://schemas.microsoft.com/winfx/2006/xaml"));
             var page = (PhoneApplicationPage)Activator.CreateInstance(typeof(App).Assembly.GetType(pageClass, true));
             Print(page);
             for (string tap; (tap = taps.ReadLine()) != null;)

@@ -16,9 +16,14 @@ namespace System.Windows
         public static void LoadComponent(object component, Uri resourceLocator)
         {
             string path = resourceLocator.OriginalString;
-            string name = path.Substring(path.IndexOf("component/") + "component/".Length);
-            using (IO.Stream stream = component.GetType().Assembly.GetManifestResourceStream(name))
-                Fill(component, XElement.Load(stream), component);
+            Fill(component, Xaml(component.GetType().Assembly, path.Substring(path.IndexOf("component/") + "component/".Length)), component);
+        }
+
+        // The XAML file of that name among the assembly's embedded resources.
+        internal static XElement Xaml(Assembly assembly, string name)
+        {
+            using (IO.Stream stream = assembly.GetManifestResourceStream(name))
+                return XElement.Load(stream);
         }
 
         // Sets the attributes that the target has as a property (x:Name, Text, Content, Source) or
@@ -41,10 +46,9 @@ namespace System.Windows
             foreach (XElement child in element.Elements())
             {
                 string[] names = child.Name.LocalName.Split('.');
-                PropertyInfo property = names.Length > 1 ? type.GetProperty(names[1]) : null;
                 if (names.Length == 1)
                     Create(child, component);
-                else if (property != null)
+                else if (type.GetProperty(names[1]) is PropertyInfo property)
                     foreach (XElement value in child.Elements())
                         property.SetValue(target, Create(value, component));
             }
