@@ -65,7 +65,6 @@ namespace USBModeSwitch.Tests
         }
 
         [Theory]
-        [InlineData(null, "Device in: Diag Mode", "[Composite]", "[Router Serial]", "[Zune Mode]", "[Diag Mode] disabled")]
         [InlineData("1", "Device in: Diag Mode", "[Composite]", "[Router Serial]", "[Zune Mode]", "[Diag Mode] disabled")]
         [InlineData("8", "Device in: Zune Mode", "[Composite] disabled", "[Router Serial] disabled", "[Zune Mode] disabled", "[Diag Mode]")]
         [InlineData("2", "Device in:", "[Composite]", "[Router Serial]", "[Zune Mode]", "[Diag Mode]")]

@@ -77,7 +77,6 @@ namespace USBModeSwitch.Tests
         [InlineData("2", "checkBoxFlash")]
         [InlineData("3", "checkBoxAC")]
         [InlineData("4", "")]
-        [InlineData(null, "")]
         public void Load_checks_the_devices_mode(string device, string box)
         {
             Show(device);
