@@ -18,14 +18,14 @@ namespace USBModeSwitch
         private System.Windows.Forms.CheckBox checkBox_AC;//声明控件对象
         private System.Windows.Forms.Button button1;
         /// <summary>
-        /// Mode read from the device at load; compared with num to decide whether anything must be
-        /// applied.
+        /// Mode read from the device at load; compared with selectedMode to decide whether anything
+        /// must be applied.
         /// </summary>
         private static int mode;
         /// <summary>
         /// Mode the user has selected: 1 storage card, 2 flash, 3 ActiveSync. Starts equal to mode.
         /// </summary>
-        private static int num;
+        private static int selectedMode;
 
         [DllImport("DeviceAPI.dll")]
         static extern int usb_device_get_current_mode();
@@ -121,7 +121,7 @@ namespace USBModeSwitch
         {
             // Both start at the device's mode, so pressing OK without a click just closes the
             // form.
-            mode=num=usb_device_get_current_mode();
+            mode=selectedMode=usb_device_get_current_mode();
 
             if (mode == 1)
             {
@@ -153,14 +153,13 @@ namespace USBModeSwitch
         {
             // Only a changed selection calls the device library; an unchanged one closes without
             // applying.
-            if (mode != num)
+            if (mode != selectedMode)
             {
                 // Each branch closes the form only on success; on failure it shows a message and
                 // stays open so the user can retry.
-                if (num == 1)
+                if (selectedMode == 1)
                 {
-                    bool a = usb_device_storage_card_as_udisk();
-                    if (a)
+                    if (usb_device_storage_card_as_udisk())
                     {
                         this.Close();
                     }
@@ -169,10 +168,9 @@ namespace USBModeSwitch
                         MessageBox.Show("Saving failed!");
                     }
                 }
-                else if (num == 2)
+                else if (selectedMode == 2)
                 {
-                    bool b = usb_device_flash_as_udisk();
-                    if (b)
+                    if (usb_device_flash_as_udisk())
                     {
                         this.Close();
                     }
@@ -181,10 +179,9 @@ namespace USBModeSwitch
                         MessageBox.Show("Saving failed!");
                     }
                 }
-                else if (num == 3)
+                else if (selectedMode == 3)
                 {
-                    bool c = usb_device_set_as_activeSync();
-                    if (c)
+                    if (usb_device_set_as_activeSync())
                     {
                         this.Close();
                     }
@@ -213,7 +210,7 @@ namespace USBModeSwitch
             }
             // Set explicitly so clicking an already checked box cannot leave it unchecked.
             checkBox_TF.Checked = true;
-            num = 1;
+            selectedMode = 1;
         }
 
 
@@ -223,10 +220,9 @@ namespace USBModeSwitch
             {
                 checkBox_TF.Checked = false;
                 checkBox_AC.Checked = false;
-                num = 2;
             }
             checkBox_Flash.Checked = true;
-            num = 2;
+            selectedMode = 2;
 
         }
 
@@ -239,7 +235,7 @@ namespace USBModeSwitch
                 checkBox_Flash.Checked = false;
             }
             checkBox_AC.Checked = true;
-            num = 3;
+            selectedMode = 3;
 
         }
     }
