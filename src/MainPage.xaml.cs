@@ -121,8 +121,8 @@ namespace USBModeSwitch
             try
             {
                 ComBridge.RegisterComDll("COM_USBModeSwitch.dll", new Guid("48CC564F-6FA3-49A7-9999-F353CB126433"));
-                HTUDriver obj = new HTUDriver();
-                ((IHTUDriver)obj).myIOCTL_GetHTCCertificate(ref iRetStatus);
+                HTUDriver driver = new HTUDriver();
+                ((IHTUDriver)driver).myIOCTL_GetHTCCertificate(ref iRetStatus);
             }
             catch (Exception exc)
             {
@@ -235,10 +235,10 @@ namespace USBModeSwitch
 
             ComBridge.RegisterComDll("COM_USBModeSwitch.dll", new Guid("6EDD7C0B-19E9-43EE-B0A9-96C924853CCD"));
 
-            MockDriver obj = new MockDriver();
+            MockDriver driver = new MockDriver();
             try
             {
-                ((IMockDriver)obj).ReadConfig_USBMode(ref uRetMode);
+                ((IMockDriver)driver).ReadConfig_USBMode(ref uRetMode);
             }
             catch (Exception exc)
             {
@@ -252,10 +252,10 @@ namespace USBModeSwitch
         {
             ComBridge.RegisterComDll("COM_USBModeSwitch.dll", new Guid("6EDD7C0B-19E9-43EE-B0A9-96C924853CCD"));
 
-            MockDriver obj = new MockDriver();
+            MockDriver driver = new MockDriver();
             try
             {
-                ((IMockDriver)obj).ResetDevice(ref m_uRetCode);
+                ((IMockDriver)driver).ResetDevice(ref m_uRetCode);
             }
             catch (Exception exc)
             {
@@ -267,12 +267,11 @@ namespace USBModeSwitch
         {
             ComBridge.RegisterComDll("COM_USBModeSwitch.dll", new Guid("6EDD7C0B-19E9-43EE-B0A9-96C924853CCD"));
 
-            MockDriver obj = new MockDriver();
+            MockDriver driver = new MockDriver();
             try
             {
-                IMockDriver obj1 = (IMockDriver)obj;
                 this.m_uModeStatus = (uint)uMode;
-                obj1.WriteConfig_USBMode(this.m_uModeStatus, ref this.m_uRetCode);
+                ((IMockDriver)driver).WriteConfig_USBMode(this.m_uModeStatus, ref this.m_uRetCode);
             }
             catch (Exception exc)
             {
@@ -284,12 +283,11 @@ namespace USBModeSwitch
         {
             ComBridge.RegisterComDll("COM_USBModeSwitch.dll", new Guid("6EDD7C0B-19E9-43EE-B0A9-96C924853CCD"));
 
-            MockDriver obj = new MockDriver();
+            MockDriver driver = new MockDriver();
             try
             {
-                IMockDriver obj1 = (IMockDriver)obj;
                 this.m_uModeStatus = (UInt32)uMode;
-                obj1.Set_ModeStatus(this.m_uModeStatus, ref this.m_uRetCode);
+                ((IMockDriver)driver).Set_ModeStatus(this.m_uModeStatus, ref this.m_uRetCode);
             }
             catch (Exception exc)
             {
